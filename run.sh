@@ -10,7 +10,7 @@ python3 stubs/sqlserver.py db/MOMMGR.sql & db=$!
 trap 'kill $(jobs -p) 2>/dev/null' EXIT
 until (exec 3<>/dev/tcp/127.0.0.1/14330) 2>/dev/null; do kill -0 $db; sleep 0.2; done
 if [ "$1" = test ]; then
-	dotnet test tests
+	dotnet test tests --logger 'console;verbosity=normal'
 	exit
 fi
 dotnet build src
