@@ -1,6 +1,6 @@
 # A stand-in for Microsoft SQL Server, for running and testing the service on this machine: it is not SQL Server.
 # It speaks as much TDS 7.4 as the service's SqlClient sends (PRELOGIN, LOGIN7, SQL batches) and hands every
-# statement on to SQLite (one in-memory database). Usage: python3 stubs/sqlserver.py db/MOMMGR.sql [port]
+# statement on to SQLite (one in-memory database). Usage: python3 stubs/sqlserver.py db/MOMMGR.sql (port 14330, as in DBCON)
 import re
 import socketserver
 import sqlite3
@@ -134,6 +134,6 @@ if __name__ == '__main__':
     with open(sys.argv[1], encoding='utf-8') as f:
         db.executescript(tsql_to_sqlite(f.read()))
     socketserver.ThreadingTCPServer.allow_reuse_address = True
-    server = socketserver.ThreadingTCPServer(('127.0.0.1', int(sys.argv[2]) if len(sys.argv) > 2 else 14330), Handler)
+    server = socketserver.ThreadingTCPServer(('127.0.0.1', 14330), Handler)
     server.daemon_threads = True
     server.serve_forever()

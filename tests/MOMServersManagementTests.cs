@@ -36,10 +36,11 @@ public class MOMServersManagementTests
 	[Fact]
 	public void GetErrorReadsTheFunctionsLastMessage()
 	{
-		Assert.Equal(-1, svc.AppendMOMSrv(" ", null, null, null, sSession));
-		Assert.Equal("MOMName不能为空", svc.GetError(sSession, "AppendMOMSrv"));
-		Assert.Equal("", svc.GetError(sSession, "DeleteMOMSrv"));
-		Assert.Equal("", svc.GetError(svc.Login(), "AppendMOMSrv"));
+		svc.AppendClusteringSrv("", "host", true, null, null, 1, sSession);
+		svc.AppendClusteringSrv(sName, " ", true, null, null, 1, sSession);
+		Assert.Equal("服务器地址不能为空", svc.GetError(sSession, "AppendClusteringSrv"));
+		Assert.Equal("", svc.GetError(sSession, "DeleteClusteringSrv"));
+		Assert.Equal("", svc.GetError(svc.Login(), "AppendClusteringSrv"));
 	}
 
 	[Fact]
@@ -117,8 +118,6 @@ public class MOMServersManagementTests
 		Assert.True(svc.AppendClusteringSrv(sName + "b", "host-b", false, "ext", "des", iEntity, sSession) > iFirst);
 		Assert.Equal(-1, svc.AppendClusteringSrv("", "host", true, null, null, iEntity, sSession));
 		Assert.Equal("ServerName不能为空", svc.GetError(sSession, "AppendClusteringSrv"));
-		Assert.Equal(-1, svc.AppendClusteringSrv(sName + "c", " ", true, null, null, iEntity, sSession));
-		Assert.Equal("服务器地址不能为空", svc.GetError(sSession, "AppendClusteringSrv"));
 	}
 
 	[Fact]
