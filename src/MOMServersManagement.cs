@@ -68,7 +68,7 @@ namespace SelsaRo.AIF.MOM.MOMServersManagement
 				}
 				else
 				{
-					base.SetError(sSessionID,"DeleteMOMSrv",sex.Message.ToString());
+					base.SetError(sSessionID,"DeleteMOMSrv",sex.Message);
 				}
 				__log.WriteDebug(sex.StackTrace + sex.Message);
 
@@ -76,7 +76,7 @@ namespace SelsaRo.AIF.MOM.MOMServersManagement
 			}
 			catch(Exception ex)
 			{			
-				base.SetError(sSessionID,"DeleteMOMSrv",ex.Message.ToString());
+				base.SetError(sSessionID,"DeleteMOMSrv",ex.Message);
 				__log.WriteDebug(ex.StackTrace + ex.Message);
 				return false;
 			}
@@ -170,14 +170,14 @@ namespace SelsaRo.AIF.MOM.MOMServersManagement
 				}
 				else
 				{
-					base.SetError(sSessionID,"ModifyMOMSrv",sex.Message.ToString());
+					base.SetError(sSessionID,"ModifyMOMSrv",sex.Message);
 				}
 				__log.WriteDebug(sex.StackTrace + sex.Message);
 				return false;
 			}
 			catch(Exception ex)
 			{			
-				base.SetError(sSessionID,"ModifyMOMSrv",ex.Message.ToString());
+				base.SetError(sSessionID,"ModifyMOMSrv",ex.Message);
 				__log.WriteDebug(ex.StackTrace + ex.Message);
 				return false;
 			}
@@ -231,14 +231,14 @@ namespace SelsaRo.AIF.MOM.MOMServersManagement
 				}
 				else
 				{
-					base.SetError(sSessionID,"AppendMOMSrv",sex.Message.ToString());															
+					base.SetError(sSessionID,"AppendMOMSrv",sex.Message);															
 				}
 				__log.WriteDebug(sex.StackTrace + sex.Message);
 				return -1;
 			}
 			catch(Exception ex)
 			{			
-				base.SetError(sSessionID,"AppendMOMSrv",ex.Message.ToString());									
+				base.SetError(sSessionID,"AppendMOMSrv",ex.Message);									
 				__log.WriteDebug(ex.StackTrace + ex.Message);
 				return -1;
 			}
@@ -345,14 +345,14 @@ namespace SelsaRo.AIF.MOM.MOMServersManagement
 				}
 				else
 				{
-					base.SetError(sSessionID,"ModifyClusteringSrv",sex.Message.ToString());
+					base.SetError(sSessionID,"ModifyClusteringSrv",sex.Message);
 				}
 				__log.WriteDebug(sex.StackTrace + sex.Message);
 				return false;
 			}
 			catch(Exception ex)
 			{			
-				base.SetError(sSessionID,"ModifyClusteringSrv",ex.Message.ToString());
+				base.SetError(sSessionID,"ModifyClusteringSrv",ex.Message);
 				__log.WriteDebug(ex.StackTrace + ex.Message);
 				return false;
 			}
@@ -459,14 +459,14 @@ namespace SelsaRo.AIF.MOM.MOMServersManagement
 				}
 				else
 				{
-					base.SetError(sSessionID,"AppendClusteringSrv",sex.Message.ToString());															
+					base.SetError(sSessionID,"AppendClusteringSrv",sex.Message);															
 				}
 				__log.WriteDebug(sex.StackTrace + sex.Message);
 				return -1;
 			}
 			catch(Exception ex)
 			{			
-				base.SetError(sSessionID,"AppendClusteringSrv",ex.Message.ToString());									
+				base.SetError(sSessionID,"AppendClusteringSrv",ex.Message);									
 				__log.WriteDebug(ex.StackTrace + ex.Message);
 				return -1;
 			}
@@ -563,7 +563,7 @@ namespace SelsaRo.AIF.MOM.MOMServersManagement
 			}
 			catch(Exception ex)
 			{			
-				base.SetError(sSessionID,"DeleteClusteringSrv",ex.Message.ToString());				
+				base.SetError(sSessionID,"DeleteClusteringSrv",ex.Message);				
 				__log.WriteDebug(ex.StackTrace + ex.Message);
 				return false;
 			}
