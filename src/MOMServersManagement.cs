@@ -308,18 +308,18 @@ namespace SelsaRo.AIF.MOM.MOMServersManagement
 						sModifyColunms = sModifyColunms + ",Description='" + EscapeSql(sDes) + "'";
 					}					
 				}
-				int iTemp =0;
-				if (bPrimarySrv == true)
+				int iPrimaryServer =0;
+				if (bPrimarySrv)
 				{
-					iTemp = 1;
+					iPrimaryServer = 1;
 				}
 				if (sModifyColunms.Trim() == string.Empty )
 				{
-					sModifyColunms = sModifyColunms + "PrimaryServer=" + iTemp.ToString();
+					sModifyColunms = sModifyColunms + "PrimaryServer=" + iPrimaryServer.ToString();
 				}
 				else
 				{
-					sModifyColunms = sModifyColunms + ",PrimaryServer=" + iTemp.ToString();
+					sModifyColunms = sModifyColunms + ",PrimaryServer=" + iPrimaryServer.ToString();
 				}
 				if (sModifyColunms.Trim() == string.Empty )
 				{
@@ -436,13 +436,13 @@ namespace SelsaRo.AIF.MOM.MOMServersManagement
 			SqlConnection cn = new SqlConnection(__sDbConStr);								
 			try
 			{
-				int iTemp = 0;
+				int iPrimaryServer = 0;
 				string sSQL = "";
 				if (bPrimarySrv)
 				{
-					iTemp = 1;
+					iPrimaryServer = 1;
 				}				
-				sSQL = "INSERT INTO MOMClusterSrvReg(ServerName,Address,MOMEntityID,PrimaryServer,ExtendInfos,Description) VALUES('" + EscapeSql(sServerName) + "','" + EscapeSql(sAddress) + "'," + iMOMEntityID.ToString() + "," + iTemp.ToString() + ",'" +EscapeSql(sExtendInfos) + "','" + EscapeSql(sDescription) +"');SELECT @@identity";				
+				sSQL = "INSERT INTO MOMClusterSrvReg(ServerName,Address,MOMEntityID,PrimaryServer,ExtendInfos,Description) VALUES('" + EscapeSql(sServerName) + "','" + EscapeSql(sAddress) + "'," + iMOMEntityID.ToString() + "," + iPrimaryServer.ToString() + ",'" +EscapeSql(sExtendInfos) + "','" + EscapeSql(sDescription) +"');SELECT @@identity";				
 				DbUtility dbu = new DbUtility(cn,this.__log);
 				DataTable dt =dbu.GetDataAndCloseConnection(sSQL);
 				if (dt.Rows.Count>0)
