@@ -25,7 +25,7 @@ public class MOMServersManagementTests
 		return ds.Tables[0].Select("ID=" + iID)[0];
 	}
 
-	#region jobs
+	#region web methods
 	[Fact]
 	public void LoginGivesNewSessions()
 	{
